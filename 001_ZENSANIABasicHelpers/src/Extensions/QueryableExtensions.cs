@@ -1,0 +1,59 @@
+/*
+ * Lists the properties of T named in the Include calls of a query by walking its expression tree.
+ * Every method-call argument is visited in turn, so Include calls chained behind other calls are
+ * found as well. Names come from the text of quoted lambda arguments and from constant arguments,
+ * and each name is looked up on T.
+ */
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text.RegularExpressions;
+
+namespace ZENSANIA.BasicHelpers.Extensions;
+
+public static class QueryableExtensions
+{
+    public static List<PropertyInfo> GetIncludedProperties<T>(this IQueryable<T> queryable)
+    {
+        List<PropertyInfo> propList = new List<PropertyInfo>();
+        void GetIncludeExpression(MethodCallExpression methodCallExpression)
+        {
+            if (methodCallExpression == null)
+                return;
+
+            if (methodCallExpression.Method.Name == "Include")
+            {
+                var exp = methodCallExpression.Arguments.FirstOrDefault(x => x is UnaryExpression) as UnaryExpression;
+                if (exp != null)
+                {
+                    // \1 requires the lambda parameter again after the arrow, so "x => x.Orders"
+                    // yields Orders, and "x => x.Orders.Items" also yields only Orders.
+                    var regex  = "(\\w+)\\s*\\=\\>\\s*\\1\\.(\\w+)";
+                    var prop   = Regex.Match(exp.ToString(), regex).Groups[2].Value;
+                    var strExp = typeof(T).GetProperty(prop);
+                    propList.Add(strExp);
+                }
+
+                var exp2 = methodCallExpression.Arguments.FirstOrDefault(x => x is ConstantExpression) as ConstantExpression;
+                if (exp2 != null)
+                {
+                    var prop   = exp2.Value.ToString();
+                    var strExp = typeof(T).GetProperty(prop);
+                    propList.Add(strExp);
+                }
+            }
+
+            var methodArguments = methodCallExpression.Arguments.OfType<MethodCallExpression>().ToList();
+            if (methodArguments is { Count: > 0 })
+            {
+                foreach (var item in methodArguments)
+                {
+                    GetIncludeExpression(item);
+                }
+            }
+        }
+
+        // A root expression that is not a method call yields an empty list.
+        GetIncludeExpression(queryable.Expression as MethodCallExpression);
+        return propList;
+    }
+}
