@@ -565,26 +565,17 @@ namespace ZENSANIA.BasicHelpers.DynamicQueryHelper
 
                 Expression propertyAccess = Expression.Property(current, propInfo);
 
-                // If this is a reference type (not primitive, not string), add null check the next part
-                if (!propInfo.PropertyType.IsValueType && propInfo.PropertyType != typeof(string))
+                // If the object holding this part is a reference type that may be null, return the part's default value
+                if (i > 0 && !currentType.IsValueType)
                 {
-                    if (i < parts.Length - 1) // Not the last part
-                    {
-                        // Check if current part is null, if so return default value
-                        BinaryExpression nullCheck = Expression.NotEqual(current, Expression.Constant(null, currentType));
-                        ConstantExpression defaultValue = Expression.Constant(null, propInfo.PropertyType);
-                        
-                        current = Expression.Condition(nullCheck, propertyAccess, defaultValue);
-                    }
-                    else
-                    {
-                        // Last part, just return the property access
-                        current = propertyAccess;
-                    }
+                    BinaryExpression nullCheck = Expression.NotEqual(current, Expression.Constant(null, currentType));
+                    Expression defaultValue = Expression.Default(propInfo.PropertyType);
+
+                    current = Expression.Condition(nullCheck, propertyAccess, defaultValue);
                 }
                 else
                 {
-                    // Value type or string, just continue
+                    // The parameter itself or a value type, just continue
                     current = propertyAccess;
                 }
             }
