@@ -214,6 +214,11 @@ namespace FileClouder.ViewModel
 
             AppSettings.SyncConfigurations.Add(config);
             config.NoChangeTracking = false;
+
+            // Its SyncSettings are loaded as LoadSettings does, so groups and items can be added at once.
+            var syncSettingsManager = StaticAppSettings.GetOrCreateSyncSettingsManager(config);
+            if (syncSettingsManager.Load().ValidateOperationResult())
+                config.SyncSettings = syncSettingsManager.Current;
         }
 
         public void AddSyncItem()

@@ -202,4 +202,13 @@ namespace FileClouder.View.Controls
             }
         }
     }
+
+    /// <summary>
+    /// Two path-picker modes with fixed values: Folder is 0, File is 1.
+    /// </summary>
+    public enum PathPickerMode
+    {
+        Folder = 0,
+        File = 1
+    }
 }
