@@ -177,9 +177,11 @@ public class HelperTests
     public async Task Timing_and_scope_helpers_report_and_wait()
     {
         var console = new StringWriter();
+        var original = Console.Out;
         Console.SetOut(console);
         using (new DebugStopWatch("work")) { }
         using (new DebugStopWatch("quiet", printStartLine: false)) { }
+        Console.SetOut(original);
         Assert.Matches(@"^Start work\s+Ende  work \(\d+ms\)\s+quiet \(\d+ms\)\s+$", console.ToString());
 
         var logged = new List<string>();
