@@ -34,6 +34,7 @@ public class AppSettingsManager<T> where T : class
     private readonly AppSettingsManagerOptions<T> _options = new();
     private readonly HashSet<object> _observed = new(ReferenceEqualityComparer.Instance);
     private readonly object _lock = new();
+    private readonly string _folder;
     private readonly string _filePath;
     private T _current = null!;
     private bool _autoSaveEnabled;
@@ -42,6 +43,7 @@ public class AppSettingsManager<T> where T : class
     {
         options?.Invoke(_options);
         _filePath = Path.Combine(folder, typeof(T).Name + ".json");
+        _folder = Path.GetDirectoryName(Path.GetFullPath(_filePath))!;
         AutoSaveEnabled = _options.AutoSaveEnabled;
         if (_options.AutoLoadEnabled)
             Load();
@@ -92,7 +94,7 @@ public class AppSettingsManager<T> where T : class
         {
             lock (_lock)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_filePath))!);
+                Directory.CreateDirectory(_folder);
                 if (_options.BackupsEnabled && File.Exists(_filePath))
                     Backup();
 
@@ -110,7 +112,7 @@ public class AppSettingsManager<T> where T : class
     private void Backup()
     {
         File.Copy(_filePath, $"{_filePath}.{DateTime.Now:yyyyMMdd_HHmmss_fffffff}.bak", true);
-        var backups = Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(_filePath))!, Path.GetFileName(_filePath) + ".*.bak")
+        var backups = Directory.GetFiles(_folder, Path.GetFileName(_filePath) + ".*.bak")
             .OrderDescending(StringComparer.Ordinal);
         foreach (var old in backups.Skip(Math.Max(_options.BackupRetention, 0)))
             File.Delete(old);
