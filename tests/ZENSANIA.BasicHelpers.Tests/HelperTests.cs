@@ -119,6 +119,7 @@ public class HelperTests
         Assert.Equal(4, StringCompareHelper.GetDistance("", "abcd"));
         Assert.Equal(0.5714, "kitten".Similarity("sitting"));
         Assert.Equal(1, ((string)null).Similarity(null));
+        Assert.Equal(1, ((string)null).Similarity(""));
         Assert.Equal(0, "ab".Similarity("abcdefghij", 0.5));
         Assert.Equal(0, "kitten".Similarity("sitting", 0.6));
         Assert.Equal(0, "abc".Similarity(null));

@@ -98,6 +98,7 @@ public class ReflectionTests
 
         Assert.True(typeof(List<int>).ImplementsInterface<IEnumerable<int>>());
         Assert.False(typeof(Person).ImplementsInterface<IDisposable>());
+        Assert.True(ReflectionExtensions.ImplementsInterface<IEnumerable<char>>(typeof(Person).GetProperty("Name")));
         Assert.True(typeof(Person).TryGetProperty("Age", out var age));
         Assert.Equal("Age", age.Name);
         Assert.False(typeof(Person).TryGetProperty("Nope", out _));

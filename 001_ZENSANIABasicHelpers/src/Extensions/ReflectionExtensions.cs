@@ -96,7 +96,7 @@ public static class ReflectionExtensions
     /// <returns></returns>
     public static bool ImplementsInterface<TInterface>(this PropertyInfo propertyInfo)
     {
-        return propertyInfo is TInterface;
+        return typeof(TInterface).IsAssignableFrom(propertyInfo.PropertyType);
     }
 
     /// <summary>

@@ -13,14 +13,14 @@ public static class StringCompareHelper
 	// https://stackoverflow.com/questions/6944056/c-sharp-string-comparison-to-return-a-similarity-score
 	public static double Similarity(this string sourceString, string targetString, double minimum = 0.0)
 	{
-		if (sourceString == targetString)
-			return 1;
-
 		if (sourceString == null)
 			sourceString = string.Empty;
 
 		if (targetString == null)
 			targetString = string.Empty;
+
+		if (sourceString == targetString)
+			return 1;
 		
 		int length = Math.Max(sourceString.Length, targetString.Length);
 		// The length ratio is an upper bound on the score, so lengths 2 and 10 with minimum 0.5
