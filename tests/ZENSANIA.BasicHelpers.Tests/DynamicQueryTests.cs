@@ -50,8 +50,9 @@ public class DynamicQueryTests
     }
 
     [Fact]
-    public void Matches_and_Equals_convert_the_value_for_nullable_properties()
+    public void Matches_and_Equals_convert_the_value_to_the_property_type()
     {
+        Assert.Equal(["Ann", "Cid"], Names(People.Where(DynamicOperations.Matches<Person>("Age", 30L, Op.IsEqual))));
         Assert.Equal(["Ann", "-"], Names(People.Where(DynamicOperations.Matches<Person>("Score", 5L, Op.GreaterThan))));
         Assert.Equal(["Bob"], Names(People.Where(DynamicOperations.Equals<Person>("Score", null))));
         Assert.Equal(["Cid"], Names(People.Where(p => p.Address != null).Where(DynamicOperations.Equals<Person>("Address.City", "Aachen"))));
@@ -100,6 +101,7 @@ public class DynamicQueryTests
         Assert.False(DynamicOperations.MatchInt(null, 1, where));
         Assert.False(DynamicOperations.MatchDecimal(null, 1, where));
         Assert.False(DynamicOperations.MatchDouble(null, 1, where));
+        Assert.False(DynamicOperations.StringMatch(null, "a", new QueryWhere { Operator = Op.IsNotEqual, IgnoreCase = true }));
     }
 
     [Theory]
@@ -150,7 +152,7 @@ public class DynamicQueryTests
     [Fact]
     public void GetIncludedProperties_lists_includes_by_lambda_and_by_string()
     {
-        var query = People.Where(p => p.Age > 1).Include(p => p.Address).Include("Tag");
+        var query = People.Where(p => p.Age > 1).Include(p => p.Address).Include("Tag").Include("Address.City");
         Assert.Equal(["Tag", "Address"], query.GetIncludedProperties().Select(p => p.Name));
         Assert.Empty(People.GetIncludedProperties());
     }

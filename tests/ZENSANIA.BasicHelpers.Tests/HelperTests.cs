@@ -1,4 +1,5 @@
 using System.Dynamic;
+using System.IO.Compression;
 using System.Text;
 using ZENSANIA.BasicHelpers.Extensions;
 using ZENSANIA.BasicHelpers.Helpers;
@@ -46,6 +47,9 @@ public class HelperTests
         var grandChild = new Node { Id = Guid.NewGuid(), ParentId = child.Id, Name = "grandchild" };
         var sorted = new List<Node> { grandChild, child, root }.TopologicalSort(n => n.Id, n => n.ParentId);
         Assert.Equal(["root", "child", "grandchild"], sorted.Select(n => n.Name));
+        var own = new Node { Id = Guid.NewGuid(), Name = "own parent" };
+        own.ParentId = own.Id;
+        Assert.Equal(["own parent"], new List<Node> { own }.TopologicalSort(n => n.Id, n => n.ParentId).Select(n => n.Name));
 
         var entries = new List<Node> { root, child };
         var newRoot = new Node { Id = root.Id, Name = "new root" };
@@ -157,6 +161,12 @@ public class HelperTests
         Assert.Equal(bytes, await new MemoryStream(bytes).ToByteArrayAsync());
         Assert.Throws<ArgumentNullException>(() => ((Stream)null).ToByteArray());
         await Assert.ThrowsAsync<ArgumentNullException>(() => ((Stream)null).ToByteArrayAsync());
+        var zipped = new MemoryStream();
+        using (var zip = new GZipStream(zipped, CompressionLevel.Fastest, leaveOpen: true))
+            zip.Write(bytes);
+        Stream Unzip() => new GZipStream(new MemoryStream(zipped.ToArray()), CompressionMode.Decompress);
+        Assert.Equal(bytes, Unzip().ToByteArray());
+        Assert.Equal(bytes, await Unzip().ToByteArrayAsync());
 
         var guid = Guid.NewGuid();
         Assert.Equal(16, guid.CreateShaKeyFromGuid().Length);

@@ -50,7 +50,9 @@ public class ReflectionTests
         var plain = new PropertyPath("Name");
         Assert.False(plain.IsPath);
         Assert.Equal(string.Empty, plain.Path);
-        Assert.Null(new PropertyPath("Address.Street").BuildPropertyInfoChain<Person>());
+        var missing = new PropertyPath("Address.Street");
+        Assert.Null(missing.BuildPropertyInfoChain<Person>());
+        Assert.Null(missing.GetPropertyInfo<Person>());
     }
 
     [Fact]

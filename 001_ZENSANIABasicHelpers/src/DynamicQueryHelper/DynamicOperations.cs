@@ -176,7 +176,7 @@ namespace ZENSANIA.BasicHelpers.DynamicQueryHelper
             var prop = paramExpr.GetPropertyExpression(nameOfParameter);
             var convertedExpr = Nullable.GetUnderlyingType(prop.Type) != null
                 ? Expression.Constant(valueToCompare != null ? Convert.ChangeType(valueToCompare, Nullable.GetUnderlyingType(prop.Type)) : null, prop.Type)
-                : Expression.Constant(valueToCompare);
+                : Expression.Constant(valueToCompare != null && prop.Type.IsValueType ? Convert.ChangeType(valueToCompare, prop.Type) : valueToCompare);
             Expression? condition = null;
             switch (predicateOperator)
             {
@@ -355,6 +355,12 @@ namespace ZENSANIA.BasicHelpers.DynamicQueryHelper
         /// </returns>
         public static bool StringMatch(string leftString, string rightString, ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere queryWhere)
         {
+            // If the left string is null, then return false
+            if (leftString == null)
+            {
+                return false;
+            }
+
             // Convert the leftString and rightString to lower case if both of the supplied string is case-insensitive
             string leftStr = queryWhere.IgnoreCase ? leftString.ToLowerInvariant() : leftString;
             string rightStr = queryWhere.IgnoreCase ? rightString.ToLowerInvariant() : rightString;

@@ -148,7 +148,8 @@ public static class ListExtensions
         void Visit(T node)
         {
             var id = getId(node);
-            if (visited.Contains(id)) return;
+            // Marked before the parent is visited, so a node that is its own ancestor ends the walk
+            if (!visited.Add(id)) return;
 
             var parentId = getParentId(node);
             if (parentId.HasValue)
@@ -160,7 +161,6 @@ public static class ListExtensions
                 }
             }
 
-            visited.Add(id);
             sortedList.Add(node);
         }
 

@@ -30,7 +30,8 @@ public static class QueryableExtensions
                     var regex  = "(\\w+)\\s*\\=\\>\\s*\\1\\.(\\w+)";
                     var prop   = Regex.Match(exp.ToString(), regex).Groups[2].Value;
                     var strExp = typeof(T).GetProperty(prop);
-                    propList.Add(strExp);
+                    if (strExp != null)
+                        propList.Add(strExp);
                 }
 
                 var exp2 = methodCallExpression.Arguments.FirstOrDefault(x => x is ConstantExpression) as ConstantExpression;
@@ -38,7 +39,8 @@ public static class QueryableExtensions
                 {
                     var prop   = exp2.Value.ToString();
                     var strExp = typeof(T).GetProperty(prop);
-                    propList.Add(strExp);
+                    if (strExp != null)
+                        propList.Add(strExp);
                 }
             }
 

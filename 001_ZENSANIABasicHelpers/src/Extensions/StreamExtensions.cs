@@ -23,7 +23,7 @@ public static class StreamExtensions
             throw new ArgumentNullException(nameof(stream));
         }
 
-        if (stream.Length > int.MaxValue)
+        if (stream.CanSeek && stream.Length > int.MaxValue)
         {
             throw new ArgumentOutOfRangeException(nameof(stream), "Stream is too large to be converted to a byte array.");
         }
@@ -53,7 +53,7 @@ public static class StreamExtensions
             throw new ArgumentNullException(nameof(stream));
         }
 
-        if (stream.Length > int.MaxValue)
+        if (stream.CanSeek && stream.Length > int.MaxValue)
         {
             throw new ArgumentOutOfRangeException(nameof(stream), "Stream is too large to be converted to a byte array.");
         }

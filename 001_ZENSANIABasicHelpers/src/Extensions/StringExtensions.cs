@@ -41,7 +41,7 @@ public static class StringExtensions
             return inputString;
 
         // Calculate truncated length
-        var truncatedLength = maxLength - suffix.Length;
+        var truncatedLength = Math.Max(maxLength - suffix.Length, 0);
 
         // Return truncated string with the suffix
         return inputString.Substring(0, truncatedLength) + suffix;

@@ -44,7 +44,11 @@ public class PropertyPath
         {
             var property = type.GetProperty(propertyName);
             if (property == null)
+            {
+                // A partial chain is not kept, so a later call does not take it for the whole path.
+                PropertyInfoChain.Clear();
                 return null;
+            }
 
             PropertyInfoChain.Add(property);
             // The next segment is looked up on this property's type, so each step descends one
