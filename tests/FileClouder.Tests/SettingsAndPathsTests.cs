@@ -48,6 +48,9 @@ public class SettingsAndPathsTests : FileClouderTest
         var config = StaticAppSettings.AppSettings.SyncConfigurations.Single();
         Assert.Equal(Cloud, config.Path);
         Assert.Equal(added.ID, config.SyncSettings.ItemGroups.Single().SyncItems.Single().ID);
+
+        File.WriteAllText(Path.Combine(Cloud, "SyncSettings.json"), "{ broken");
+        await Assert.ThrowsAnyAsync<System.Text.Json.JsonException>(StaticAppSettings.LoadSettingsAsync);
     }
 
     [Fact]

@@ -46,6 +46,9 @@ public class SyncItemHelperTests : FileClouderTest
         WriteFile(Path.Combine(Cloud, "Games", "Existing", "cloud.txt"), "cloud");
         WriteFile(Local("Existing", "cloud.txt"), "local");
         var existing = AddItem(group, Kind.Folder, Local("Existing"), "Existing");
+        Assert.False(SyncItemHelper.ActivateSymlink(existing, LocalToCloud).Successful);
+        Assert.Equal("local", File.ReadAllText(Local("Existing", "cloud.txt")));
+        Directory.Delete(Local("Existing"), true);
         Activate(existing, LocalToCloud);
         Assert.Equal("cloud", File.ReadAllText(Local("Existing", "cloud.txt")));
 
@@ -87,7 +90,8 @@ public class SyncItemHelperTests : FileClouderTest
     public void RenameSyncItem_moves_a_linked_cloud_folder_and_relinks_it()
     {
         WriteFile(Local("Dir", "b.txt"), "folder");
-        var folder = AddItem(AddGroups("Group"), Kind.Folder, Local("Dir"), "Dir");
+        Environment.SetEnvironmentVariable("FILECLOUDER_LOCAL", Local());
+        var folder = AddItem(AddGroups("Group"), Kind.Folder, Path.Combine("%FILECLOUDER_LOCAL%", "Dir"), "Dir");
         Activate(folder, LocalToCloud);
 
         Assert.True(SyncItemHelper.RenameSyncItem(folder, "Renamed").Successful);

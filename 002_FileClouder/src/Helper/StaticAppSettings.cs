@@ -89,7 +89,10 @@ public static class StaticAppSettings
         // Load without auto-save to prevent writes during loading
         AppSettingsManager.AutoSaveEnabled = false;
         
-        await AppSettingsManager.LoadAsync();
+        // A failed load throws, as in LoadSettings, and leaves autosave off so nothing overwrites the file
+        var loadAppSettings = await AppSettingsManager.LoadAsync();
+        if (!loadAppSettings.Successful)
+            throw loadAppSettings.GetException() ?? new InvalidOperationException(loadAppSettings.ShortMessage);
         AppSettings = AppSettingsManager.Current;
 
         // Load each sync configuration's own settings file.
@@ -99,7 +102,9 @@ public static class StaticAppSettings
             {
                 var manager = GetOrCreateSyncSettingsManager(syncConfiguration);
                 manager.AutoSaveEnabled = false;
-                await manager.LoadAsync();
+                var loadSyncSettings = await manager.LoadAsync();
+                if (!loadSyncSettings.Successful)
+                    throw loadSyncSettings.GetException() ?? new InvalidOperationException(loadSyncSettings.ShortMessage);
                 syncConfiguration.SyncSettings = manager.Current;
             }
 

@@ -72,7 +72,8 @@ public class SymlinkHelper
     {
         if (Directory.Exists(path))
         {
-            Directory.Delete(path, true);
+            // Not recursive: a link or an empty folder is removed, a real folder holding files throws and stays
+            Directory.Delete(path, false);
         }
 
         if (File.Exists(path))
@@ -95,11 +96,20 @@ public class SymlinkHelper
             throw new Win32Exception(Marshal.GetLastWin32Error());
 
         var sb = new StringBuilder(512);
-        if (GetFinalPathNameByHandle(handle.DangerousGetHandle(), sb, sb.Capacity, 0) <= 0)
+        var length = GetFinalPathNameByHandle(handle.DangerousGetHandle(), sb, sb.Capacity, 0);
+        // A result larger than the buffer is the size needed, so the call is made again with that size
+        if (length > sb.Capacity)
+        {
+            sb = new StringBuilder(length);
+            length = GetFinalPathNameByHandle(handle.DangerousGetHandle(), sb, sb.Capacity, 0);
+        }
+        if (length <= 0)
             throw new Win32Exception(Marshal.GetLastWin32Error());
         
         // GetFinalPathNameByHandle returns the path in extended-length format (e.g. "\\?\C:\Folder").
-        // Strip the leading "\\?\" prefix to obtain a normal, usable path.
+        // Strip the leading "\\?\" prefix to obtain a normal, usable path; "\\?\UNC\server" becomes "\\server".
+        if (sb.ToString().StartsWith(@"\\?\UNC\"))
+            return @"\\" + sb.ToString(8, sb.Length - 8);
         if (sb.Length >= 4 && sb[0] == '\\' && sb[1] == '\\' && sb[2] == '?' && sb[3] == '\\')
         {
             var full = sb.ToString();

@@ -354,7 +354,7 @@ namespace FileClouder.Helper
         /// <summary>
         /// Renames only a folder item's cloud copy to newName inside the same parent; file items
         /// return success unchanged. If the item is linked, the link at SourcePath is recreated
-        /// toward the new folder, with SourcePath used unexpanded. The SyncItem itself is not
+        /// toward the new folder, with SourcePath expanded. The SyncItem itself is not
         /// updated.
         /// </summary>
         public static OperationResult RenameSyncItem(SyncItem syncItem, string newName)
@@ -379,7 +379,7 @@ namespace FileClouder.Helper
 
                     if (syncItem.SymlinkActive)
                     {
-                        var result = SymlinkHelper.CreateSymbolicLinkForDirectory(syncItem.SourcePath,
+                        var result = SymlinkHelper.CreateSymbolicLinkForDirectory(syncItem.SourcePath.ReplacePathVariables(),
                             newDirectoryFullName,
                             true);
                         if (!result.Successful)

@@ -17,6 +17,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Force.DeepCloner;
+using ZENSANIA.DataTransfer.DTO.Common;
 
 namespace FileClouder.ViewModel
 {
@@ -189,10 +190,18 @@ namespace FileClouder.ViewModel
                 MessengerInstance.Send(new BusyIndicator(true) { Text = "Aktiviere Symlink" });
                 foreach (var syncItem in syncItems)
                 {
-                    SyncItemHelper.ActivateSymlink(syncItem, _locator.CreateSymlinkDialog.SymlinkSettings).ValidateOperationResult(false);
-                    // Each item is revalidated right after its symlink attempt, so its state
-                    // reflects the result.
-                    SyncItemHelper.ValidateSyncItem(syncItem);
+                    // An exception is shown like a failed result and the next item still runs.
+                    try
+                    {
+                        SyncItemHelper.ActivateSymlink(syncItem, _locator.CreateSymlinkDialog.SymlinkSettings).ValidateOperationResult(false);
+                        // Each item is revalidated right after its symlink attempt, so its state
+                        // reflects the result.
+                        SyncItemHelper.ValidateSyncItem(syncItem);
+                    }
+                    catch (Exception e)
+                    {
+                        new OperationResult(e).ValidateOperationResult(false);
+                    }
                 }
                 MessengerInstance.Send(new BusyIndicator(false));
             });
