@@ -353,7 +353,7 @@ namespace ZENSANIA.BasicHelpers.DynamicQueryHelper
         /// <returns>
         /// A value indicating whether the data are a match.
         /// </returns>
-        public static bool StringMatch(string leftString, string rightString, ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere queryWhere)
+        public static bool StringMatch(string leftString, string rightString, QueryWhere queryWhere)
         {
             // If the left string is null, then return false
             if (leftString == null)
@@ -368,19 +368,19 @@ namespace ZENSANIA.BasicHelpers.DynamicQueryHelper
             // Perform the condition
             switch (queryWhere.Operator)
             {
-                case ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere.PredicateOperator.IsEqual:
+                case QueryWhere.PredicateOperator.IsEqual:
                     return leftStr == rightStr;
 
-                case ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere.PredicateOperator.IsNotEqual:
+                case QueryWhere.PredicateOperator.IsNotEqual:
                     return leftStr != rightStr;
 
-                case ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere.PredicateOperator.StartsWith:
+                case QueryWhere.PredicateOperator.StartsWith:
                     return leftStr.StartsWith(rightStr);
 
-                case ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere.PredicateOperator.EndsWith:
+                case QueryWhere.PredicateOperator.EndsWith:
                     return leftStr.EndsWith(rightStr);
 
-                case ZENSANIA.DataTransfer.DTO.DynamicQuery.QueryWhere.PredicateOperator.Contains:
+                case QueryWhere.PredicateOperator.Contains:
                 default:
                     return leftStr.Contains(rightStr);
             }

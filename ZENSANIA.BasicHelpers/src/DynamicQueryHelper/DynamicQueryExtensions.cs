@@ -39,12 +39,10 @@ namespace ZENSANIA.BasicHelpers.DynamicQueryHelper
                         {
                             // Read the value from the specified property
                             var identificationValue = queryInclude.IDPropertyInfo?.GetValue(row);
-                            if (!(identificationValue is Guid))
+                            if (identificationValue is not Guid key)
                             {
                                 continue;
                             }
-
-                            var key = (Guid)identificationValue;
 
                             if (queryInclude.DestinationPropertyInfo == null)
                             {

@@ -48,9 +48,7 @@ public static class ListExtensions
 
         foreach (var item in list)
         {
-            ExpandoObject expandoObject;
-
-            if ((expandoObject = item as ExpandoObject) != null)
+            if (item is ExpandoObject expandoObject)
             {
                 // Create an instance of the target type
                 var instance = Activator.CreateInstance(t);

@@ -22,25 +22,25 @@ public static class QueryableExtensions
 
             if (methodCallExpression.Method.Name == "Include")
             {
-                var exp = methodCallExpression.Arguments.FirstOrDefault(x => x is UnaryExpression) as UnaryExpression;
-                if (exp != null)
+                var lambdaArgument = methodCallExpression.Arguments.FirstOrDefault(x => x is UnaryExpression) as UnaryExpression;
+                if (lambdaArgument != null)
                 {
                     // \1 requires the lambda parameter again after the arrow, so "x => x.Orders"
                     // yields Orders, and "x => x.Orders.Items" also yields only Orders.
-                    var regex  = "(\\w+)\\s*\\=\\>\\s*\\1\\.(\\w+)";
-                    var prop   = Regex.Match(exp.ToString(), regex).Groups[2].Value;
-                    var strExp = typeof(T).GetProperty(prop);
-                    if (strExp != null)
-                        propList.Add(strExp);
+                    var regex    = "(\\w+)\\s*\\=\\>\\s*\\1\\.(\\w+)";
+                    var prop     = Regex.Match(lambdaArgument.ToString(), regex).Groups[2].Value;
+                    var property = typeof(T).GetProperty(prop);
+                    if (property != null)
+                        propList.Add(property);
                 }
 
-                var exp2 = methodCallExpression.Arguments.FirstOrDefault(x => x is ConstantExpression) as ConstantExpression;
-                if (exp2 != null)
+                var constantArgument = methodCallExpression.Arguments.FirstOrDefault(x => x is ConstantExpression) as ConstantExpression;
+                if (constantArgument != null)
                 {
-                    var prop   = exp2.Value.ToString();
-                    var strExp = typeof(T).GetProperty(prop);
-                    if (strExp != null)
-                        propList.Add(strExp);
+                    var prop     = constantArgument.Value.ToString();
+                    var property = typeof(T).GetProperty(prop);
+                    if (property != null)
+                        propList.Add(property);
                 }
             }
 

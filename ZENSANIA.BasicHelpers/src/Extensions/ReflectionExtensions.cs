@@ -102,11 +102,11 @@ public static class ReflectionExtensions
     /// <summary>
     /// Extension method that determines whether given type implements TInterface interface
     /// </summary>
-    /// <typeparam name="TIneterface"></typeparam>
+    /// <typeparam name="TInterface"></typeparam>
     /// <returns></returns>
-    public static bool ImplementsInterface<TIneterface>(this Type type)
+    public static bool ImplementsInterface<TInterface>(this Type type)
     {
-        var interfaceType = typeof(TIneterface);
+        var interfaceType = typeof(TInterface);
         return interfaceType.IsAssignableFrom(type);
     }
 

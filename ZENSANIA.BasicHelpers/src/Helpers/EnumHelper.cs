@@ -19,12 +19,12 @@ public static class EnumHelper
 
     public static List<BindableEnum<TEnum>> GetBindableEnumValuesWithAttribute<
         TEnum,
-        TAttribure
+        TAttribute
     >()
-        where TAttribure : Attribute
+        where TAttribute : Attribute
         where TEnum : struct, Enum
     {
-        return GetValuesWithAttribute<TEnum, TAttribure>().Select(x => new BindableEnum<TEnum>(x)).ToList();
+        return GetValuesWithAttribute<TEnum, TAttribute>().Select(x => new BindableEnum<TEnum>(x)).ToList();
     }
 
     public static string GetDisplayText<TEnum>(this TEnum value)
@@ -45,11 +45,11 @@ public static class EnumHelper
         return value.ToString();
     }
 
-    public static TEnum[] GetValuesWithAttribute<TEnum, TAttribure>()
-        where TAttribure : Attribute
+    public static TEnum[] GetValuesWithAttribute<TEnum, TAttribute>()
+        where TAttribute : Attribute
         where TEnum : struct, Enum
     {
-        Type attributeType = typeof(TAttribure);
+        Type attributeType = typeof(TAttribute);
         // Enum members are the public static fields of the enum type, so the instance field
         // holding the value is skipped.
         return typeof (TEnum)

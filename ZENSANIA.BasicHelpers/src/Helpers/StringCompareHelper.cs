@@ -28,10 +28,9 @@ public static class StringCompareHelper
 		if (Math.Min(sourceString.Length, targetString.Length) / (double) length < minimum)
 			return 0;
 
-		int maxPathLength = length;
 		int distance = GetDistance(sourceString, targetString);
 		// "kitten" against "sitting" has distance 3 and length 7, giving (7 - 3) / 7 ≈ 0.5714.
-		var similarity = (maxPathLength - distance) / (double) maxPathLength;
+		var similarity = (length - distance) / (double) length;
 
 		if (similarity < minimum)
 			return 0;
@@ -41,45 +40,44 @@ public static class StringCompareHelper
 
 	public static int GetDistance(string storedValue, string value)
 	{
-		var gapArray = new int[storedValue.Length];
+		var row = new int[storedValue.Length];
 
-		if (gapArray.Length == 0)
+		if (row.Length == 0)
 			return value.Length;
 
-		for (var i = 0; i < gapArray.Length; i++)
-			gapArray[i] = i + 1;
+		for (var i = 0; i < row.Length; i++)
+			row[i] = i + 1;
 
 		for (var i = 0; i < value.Length; i++)
 		{
-			var destPos1 = i;
-			var destPos2 = i;
-			var n = value[i];
+			var current = i;
+			var diagonal = i;
+			var character = value[i];
 
 			for (var j = 0; j < storedValue.Length; j++)
 			{
-				int result;
-                var num = destPos1;
-				destPos1 = destPos2;
-				// gapArray holds the previous row; destPos2 carries its diagonal cell into the
-				// next column.
-				var num2 = (result = gapArray[j]);
+				var left = current;
+				current = diagonal;
+				// row still holds the previous row from column j on; diagonal carries its cell into
+				// the next column.
+				var above = row[j];
 
-				if (n != storedValue[j])
+				if (character != storedValue[j])
 				{
-					if (num < destPos1)
-						destPos1 = num;
+					if (left < current)
+						current = left;
 
-					if (num2 < destPos1)
-						destPos1 = num2;
+					if (above < current)
+						current = above;
 
-					++destPos1;
+					++current;
 				}
 
-				gapArray[j] = destPos1;
-				destPos2 = result;
+				row[j] = current;
+				diagonal = above;
 			}
 		}
 
-		return gapArray[gapArray.Length - 1];
+		return row[row.Length - 1];
 	}
 }
