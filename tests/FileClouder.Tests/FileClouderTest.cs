@@ -20,8 +20,8 @@ public abstract class FileClouderTest : IDisposable
 
     protected FileClouderTest()
     {
-        if (Directory.Exists(StaticAppSettings.AppSettingspath))
-            Directory.Delete(StaticAppSettings.AppSettingspath, true);
+        if (Directory.Exists(StaticAppSettings.AppSettingsPath))
+            Directory.Delete(StaticAppSettings.AppSettingsPath, true);
         StaticAppSettings.LoadSettings();
         Directory.CreateDirectory(Local());
     }

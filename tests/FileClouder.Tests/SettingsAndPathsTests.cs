@@ -57,12 +57,12 @@ public class SettingsAndPathsTests : FileClouderTest
     public void Auto_save_keeps_at_most_five_backups_and_nothing_while_change_tracking_is_off()
     {
         var config = AddConfiguration();
-        var file = Path.Combine(StaticAppSettings.AppSettingspath, "AppSettings.json");
+        var file = Path.Combine(StaticAppSettings.AppSettingsPath, "AppSettings.json");
         for (var i = 0; i < 8; i++)
             config.Name = $"Name {i}";
 
         Assert.Contains("Name 7", File.ReadAllText(file));
-        Assert.Equal(5, Directory.GetFiles(StaticAppSettings.AppSettingspath, "AppSettings.json.*.bak").Length);
+        Assert.Equal(5, Directory.GetFiles(StaticAppSettings.AppSettingsPath, "AppSettings.json.*.bak").Length);
 
         config.NoChangeTracking = true;
         config.Name = "Unsaved";

@@ -19,7 +19,7 @@ public static class StaticAppSettings
         get
         {
             _appSettingsManager ??= new AppSettingsManager<AppSettings>(
-                AppSettingspath,
+                AppSettingsPath,
                 SettingsSerializationFormat.Json,
                 options: options =>
                 {
@@ -34,15 +34,13 @@ public static class StaticAppSettings
             return _appSettingsManager;
         }
     }
-    public static string AppSettingspath
+    public static string AppSettingsPath
     {
         get
         {
-            var configPath = Path.Combine(
+            return Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                 "FileClouder");
-
-            return configPath;
         }
     }
 

@@ -168,13 +168,13 @@ namespace FileClouder.Helper
                 {
                     case SyncItem.SyncItemType.File:
 
-                        var fileToCompresses = new List<FileToCompress>();
+                        var filesToCompress = new List<FileToCompress>();
 
                         // Each side is added only if it exists, under the archive folder
                         // Destination or Source, so the list can be empty when neither exists.
                         if (File.Exists(destination))
                         {
-                            fileToCompresses.Add(new FileToCompress
+                            filesToCompress.Add(new FileToCompress
                             {
                                 FilePath = destination,
                                 PathInArchive = "Destination",
@@ -183,25 +183,25 @@ namespace FileClouder.Helper
 
                         if (File.Exists(source))
                         {
-                            fileToCompresses.Add(new FileToCompress
+                            filesToCompress.Add(new FileToCompress
                             {
                                 FilePath = source,
                                 PathInArchive = "Source",
                             });
                         }
 
-                        Compressor.CompressToZipfile(fileToCompresses, backupArchiveName,
+                        Compressor.CompressToZipfile(filesToCompress, backupArchiveName,
                             new CompressorSettings
                             {
                                 CompressionLevel = CompressionLevel.Fastest,
                             });
                         return new OperationResult();
                     case SyncItem.SyncItemType.Folder:
-                        var directoryToCompresses = new List<DirectoryToCompress>();
+                        var directoriesToCompress = new List<DirectoryToCompress>();
 
                         if (Directory.Exists(destination))
                         {
-                            directoryToCompresses.Add(new DirectoryToCompress
+                            directoriesToCompress.Add(new DirectoryToCompress
                             {
                                 DirectoryPath = destination,
                                 PathInArchive = "Destination",
@@ -213,14 +213,14 @@ namespace FileClouder.Helper
                         // link.
                         if (Directory.Exists(source) && !syncItem.SymlinkActive)
                         {
-                            directoryToCompresses.Add(new DirectoryToCompress
+                            directoriesToCompress.Add(new DirectoryToCompress
                             {
                                 DirectoryPath = source,
                                 PathInArchive = "Source",
                             });
                         }
 
-                        Compressor.CompressToZipfile(directoryToCompresses, backupArchiveName,
+                        Compressor.CompressToZipfile(directoriesToCompress, backupArchiveName,
                             new CompressorSettings
                             {
                                 CompressionLevel = CompressionLevel.Fastest,

@@ -24,8 +24,6 @@ namespace FileClouder.Helper
         }
         public static void ShowLoadingbar(string text, double current, double all)
         {
-            var percentage = (int)(current / all);
-
             Application.Current.Dispatcher.BeginInvokeIfRequired(() =>
             {
                 WaitAndLockMainWindow(true);
@@ -57,7 +55,7 @@ namespace FileClouder.Helper
             if (dispatcher.CheckAccess())
                 operation();
             else
-                dispatcher.BeginInvoke((System.Delegate)operation);
+                dispatcher.BeginInvoke(operation);
         }
         /// <summary>
         /// Blocks the caller until the UI thread has run the function and then returns its result;
